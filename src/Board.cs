@@ -374,7 +374,7 @@ public class Board : MonoBehaviour
             PlayerPrefs.SetInt(GameMenu.Instance.selectedBoardName, 1);
             GameMenu.Instance.ClearMenu();
 
-            if(GameManager.GameMode == GameMode.Play) {
+            if(GameManager.GameMode == GameMode.Puzzle) {
                 if(GameManager.Online){
                     GameMenu.Instance.UIPuzzleOnlineEnd.SetActive(true);
                     StartCoroutine(PostAttackConclusion(GameMenu.Instance.selectedBoardName, "win"));
@@ -398,7 +398,7 @@ public class Board : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns false when the caller should stop moving the hop. In Play game mode the last hop
+    /// Returns false when the caller should stop moving the hop. In Puzzle game mode the last hop
     /// removed wins the board.
     /// </summary>
     public bool RemoveHop() {
@@ -407,7 +407,7 @@ public class Board : MonoBehaviour
         if(GameManager.GameState == GameState.Concluded) {
             return false;
         } 
-        if(GameManager.GameMode == GameMode.Play) {
+        if(GameManager.GameMode == GameMode.Puzzle) {
             HopCount--;
 
             if(HopCount == 0) {
@@ -435,7 +435,7 @@ public class Board : MonoBehaviour
 
             GameMenu.Instance.ClearMenu();
 
-            if(GameManager.GameMode == GameMode.Play) {
+            if(GameManager.GameMode == GameMode.Puzzle) {
                 if(GameManager.Online){
                     GameMenu.Instance.UIPuzzleOnlineEnd.SetActive(true);
                     GameMenu.Instance.ButtonOnlineEndRestart.interactable = true;
@@ -452,7 +452,7 @@ public class Board : MonoBehaviour
     }
 
      /// <summary>
-     /// Any hop hit ends a Play game-mode run as a loss; in other modes the caller carries on
+     /// Any hop hit ends a Puzzle game-mode run as a loss; in other modes the caller carries on
      /// (true).
      /// </summary>
      public bool HopHit() {
@@ -461,7 +461,7 @@ public class Board : MonoBehaviour
              return false;
          }
  
-         if(GameManager.GameMode == GameMode.Play) {
+         if(GameManager.GameMode == GameMode.Puzzle) {
              Lose();
              return false;
          }
@@ -470,14 +470,14 @@ public class Board : MonoBehaviour
      }
 
      /// <summary>
-     /// Same rule as HopHit: in Play game mode this counts as a loss.
+     /// Same rule as HopHit: in Puzzle game mode this counts as a loss.
      /// </summary>
      public bool GoalHit() {
         if(GameManager.GameState == GameState.Concluded) {
             return false;
         }
  
-        if(GameManager.GameMode == GameMode.Play) {
+        if(GameManager.GameMode == GameMode.Puzzle) {
             Lose();
             return false;
         }
@@ -486,13 +486,13 @@ public class Board : MonoBehaviour
     }
 
     public void StopRecordingGIF() {
-        if(GameManager.GameMode == GameMode.Play && GameManager.BoardMode == BoardMode.Play) {
+        if(GameManager.GameMode == GameMode.Puzzle && GameManager.BoardMode == BoardMode.Play) {
             GameMenu.Instance.StopRecording();
         }
     }
 
     public void GoalHitEnd() {
-        if(GameManager.GameMode == GameMode.Play && GameManager.BoardMode == BoardMode.Test) {
+        if(GameManager.GameMode == GameMode.Puzzle && GameManager.BoardMode == BoardMode.Test) {
             GameMenu.Instance.CancelTestPuzzle();
         }
     }

@@ -118,7 +118,7 @@ public class BoardArrowScript : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             }
         }
 
-        if (GameManager.BoardMode == Core.GameMode.Puzzle && GameManager.GameMode == Core.GameMode.Puzzle)
+        if (GameManager.BoardMode == Core.BoardMode.Play && GameManager.GameMode == Core.GameMode.Puzzle)
         {
             // Stock only moves when the tile value actually changes, so repeated drag events in
             // one direction cost nothing.

@@ -86,7 +86,7 @@ public class BoardItemPlacement : MonoBehaviour, IPointerDownHandler, IPointerUp
                     placing = true;
                     // New items always start facing north; dragging then turns them.
                     Direction = Direction.North;
-                    var clone = GameManager.Board.PlaceBlock(false, item);
+                    var clone = GameManager.Board.PlaceBlock(false, item, transform.position.x, transform.position.z);
                     // Written after PlaceBlock so the grid holds the item only once the object
                     // exists.
                     GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = item;

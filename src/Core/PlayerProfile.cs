@@ -170,8 +170,7 @@ namespace Core
       // a loss in RemoveHops.
       GameMenu.Instance.PurchaseNotify.color = new Color(0.5416938f, 1f, 0f, 0f);
       GameMenu.Instance.NotifyHops(hops, false);
-      // Passes the amount added, not the new total.
-      Achievement.Unlock_Hop_Achievements((int)hops);
+      Achievement.Unlock_Hop_Achievements((int)Hops);
     }
     public void RemoveHopsOne() {
       RemoveHops(1);
@@ -185,7 +184,7 @@ namespace Core
       UIHopsUpdate();
       GameMenu.Instance.PurchaseNotify.color = new Color(1f, 0f, 0.6f, 0f);
       GameMenu.Instance.NotifyHops(hops, true);
-      Achievement.Unlock_Hop_Achievements((int)hops);
+      Achievement.Unlock_Hop_Achievements((int)Hops);
     }
     /// <summary>
     /// Defaults apply on first run: 25 hops, audio on, every tutorial shown, upgrades at their
@@ -219,7 +218,7 @@ namespace Core
       AttackWins += 1;
       // Reported before the value is saved; AddHopsOne below saves Hops separately.
       GameServices.ReportScore(AttackWins, "leaderboard_games_won", null);
-      Achievement.Unlock_Defend_Achievements((int)GameManager.Profile.AttackWins);
+      Achievement.Unlock_Attack_Achievements((int)GameManager.Profile.AttackWins);
       AddHopsOne();
       PlayerPrefs.SetInt("AttackWins", AttackWins);
     }

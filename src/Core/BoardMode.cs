@@ -1,0 +1,11 @@
+namespace Core
+{
+    public enum BoardMode
+    {
+        Play,
+        View,
+        Test,
+        Edit,
+        Create
+    }
+}

@@ -1,0 +1,10 @@
+namespace Core
+{
+    public enum GameState
+    {
+        Starting,
+        Play,
+        Pause,
+        Concluded
+    }
+}
