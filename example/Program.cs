@@ -24,26 +24,48 @@ public static class Program
     public static void Main(string[] args)
     {
         Application.quitting += () => quit = true;
-        scene = Scene.Build();
-        EngineLoop.Step(Frame);
+        Start();
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         string line;
         while (!quit && (line = input.ReadLine()) != null)
         {
-            line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#"))
+            if (line.Trim().Length > 0 && !line.Trim().StartsWith("#"))
             {
-                continue;
+                Console.WriteLine("> " + line.Trim());
+                try
+                {
+                    Command(line);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
+                }
             }
-            Console.WriteLine("> " + line);
-            try
-            {
-                Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
-            }
-            catch (Exception e)
-            {
-                Console.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
-            }
+        }
+    }
+
+    /// <summary>
+    /// Builds the scene and runs its first frame.
+    /// </summary>
+    public static Scene Start()
+    {
+        scene = Scene.Build();
+        pressed = hovered = null;
+        EngineLoop.Step(Frame);
+        return scene;
+    }
+
+    /// <summary>
+    /// Runs one command, then a frame.
+    /// </summary>
+    public static void Command(string line)
+    {
+        try
+        {
+            Run(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries));
+        }
+        finally
+        {
             EngineLoop.Step(Frame);
         }
     }
@@ -90,10 +112,23 @@ public static class Program
     }
 
     /// <summary>
-    /// Calls GameMenu's public method as a scene button would, with an int or bool argument.
+    /// Calls GameMenu's public method as a scene button would, with an int or bool argument; the
+    /// scene's key buttons do nothing while they are off.
     /// </summary>
     private static void Click(string method, string argument)
     {
+        GameMenu m = scene.Menu;
+        var buttons = new Dictionary<string, Selectable>
+        {
+            { "SaveBoard", m.ButtonSaveMap }, { "PlayPlayPuzzle", m.ButtonPlayMap }, { "PlayTestPuzzle", m.ButtonPlayMap },
+            { "OnlinePlayPuzzle", m.ButtonPlayMap }, { "MenuPuzzleOnlineFindBoard", m.ButtonAttack },
+            { "MenuPuzzlePlayLoadNext", m.UIPuzzleEndNextButton }, { "ReturnToOnlinePlayingPuzzle", m.ButtonOnlineEndRestart }
+        };
+        if (buttons.TryGetValue(method, out Selectable button) && !button.interactable)
+        {
+            Console.WriteLine(button.name + " is off");
+            return;
+        }
         MethodInfo info = typeof(GameMenu).GetMethods().First(m => m.Name == method && m.GetParameters().Length == (argument == null ? 0 : 1));
         object[] arguments = argument == null ? null : new object[] { bool.TryParse(argument, out bool flag) ? flag : int.Parse(argument) };
         info.Invoke(scene.Menu, arguments);
@@ -190,18 +225,23 @@ public static class Program
             {
                 DefendSlot slot = m.PuzzleOnlineSlots[i];
                 text.AppendLine($"Slot {i}: " + (slot.StatsPanel.activeSelf
-                    ? $"{GameManager.Profile.OnlineBoardNames[i] ?? "empty"}, picture {(slot.SlotIcon.image.sprite ? slot.SlotIcon.image.sprite.name : "none")}, defended {slot.Defended.text}, missed {slot.Miss.text}"
+                    ? $"{GameManager.Profile.OnlineBoardNames[i] ?? "empty"}, picture {Picture(slot.SlotIcon.image.sprite)}, defended {slot.Defended.text}, missed {slot.Miss.text}"
                     : "locked"));
             }
             text.AppendLine($"Attacks: won {m.AttackSlot.Defended.text}, missed {m.AttackSlot.Miss.text}");
         }
         AudioSource music = new[] { scene.Audio.BGM_Menu, scene.Audio.BGM_Play, scene.Audio.BGM_Create, scene.Audio.BGM_Place }.FirstOrDefault(a => a.isPlaying);
-        text.AppendLine($"Mode: {GameManager.BoardMode} {GameManager.GameMode}  State: {GameManager.GameState}  Online: {GameManager.Online}  Board: {m.selectedBoardName ?? "none"}  Time scale: {Time.timeScale:0.##}  Music: {(music ? music.name : "none")}");
+        text.AppendLine($"Mode: {GameManager.BoardMode} {GameManager.GameMode}  State: {GameManager.GameState}  Online: {GameManager.Online}  Board: {m.selectedBoardName ?? "none"}  Time scale: {Time.timeScale:0.##}  Music: {(music ? music.name : "none")}  Ground: {ObjectPool.Instance.BoardGround.GetComponent<Renderer>().sharedMaterials[0]?.name}");
         if (GameManager.Board && ObjectPool.Instance.BoardGround.activeSelf)
         {
             text.Append(Grid());
         }
         return text.ToString();
+    }
+
+    private static string Picture(Sprite sprite)
+    {
+        return !sprite ? "none" : sprite.texture ? $"{sprite.texture.width}x{sprite.texture.height} PNG" : sprite.name;
     }
 
     /// <summary>
