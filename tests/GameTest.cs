@@ -21,13 +21,14 @@ public abstract class GameTest : IDisposable
     protected static GameMenu Menu => GameMenu.Instance;
 
     /// <summary>
-    /// Starts the game again on the same data folder, against that server, as that user.
+    /// Starts the game again against that server as that user, on the test's data folder or on the
+    /// user's folder inside it.
     /// </summary>
-    protected void Restart(string apiUrl, string user)
+    protected void Restart(string apiUrl, string user, bool ownFolder = false)
     {
         Environment.SetEnvironmentVariable("PUZZLE_API_URL", apiUrl);
         Environment.SetEnvironmentVariable("GAME_USER", user);
-        Application.persistentDataPath = DataPath;
+        Application.persistentDataPath = ownFolder ? Path.Combine(DataPath, user) : DataPath;
         Program.Start();
     }
 
@@ -48,19 +49,20 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// Makes a board in the editor, wins its test with one north arrow and saves it; returns its name.
+    /// Makes a board in the editor, with a hole that a hop without an arrow runs into, wins its test
+    /// with one north arrow and saves it; returns its name.
     /// </summary>
     protected static string CreateAndSaveBoard()
     {
         Do("click MenuSelectPuzzleMenu", "click MenuPuzzleCreateNew", "click BrushHop");
         Drag(1, 1, 3, 1);
-        Do("click BrushGoal", "press 5 5", "release", "click TestPuzzle");
+        Do("click BrushGoal", "press 5 5", "release", "click BrushHole", "press 7 5", "release", "click TestPuzzle");
         Drag(5, 1, 5, 3);
         Do("click PlayTestPuzzle", "wait 4", "click SaveBoard");
         return Menu.selectedBoardName;
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Directory.Delete(DataPath, true);
     }
