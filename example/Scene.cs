@@ -17,7 +17,6 @@ public class Scene
     public GameMenu Menu;
     public ObjectPool Pool;
     public AudioManager Audio;
-    public Camera MainCamera;
     private GameObject canvas;
     private GameObject prefabs;
 
@@ -167,8 +166,7 @@ public class Scene
     {
         GameObject main = new GameObject("MainCamera");
         main.tag = "MainCamera";
-        MainCamera = main.AddComponent<Camera>();
-        Camera.main = MainCamera;
+        main.AddComponent<Camera>();
         Pool.PreviewCamera = new GameObject("PreviewCamera").AddComponent<Camera>();
         Pool.vcam = new GameObject("VirtualCamera").AddComponent<CinemachineVirtualCamera>();
         GameObject orbit = new GameObject("VirtualCameraOrbit");

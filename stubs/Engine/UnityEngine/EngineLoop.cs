@@ -42,7 +42,6 @@ namespace UnityEngine
             pendingDestroy.Clear();
             nextFrame.Clear();
             Time.Reset();
-            Camera.main = null;
             EventSystems.EventSystem.current = null;
             LeanTween.Reset();
             EasyMobile.GameServices.Reset();
@@ -99,13 +98,6 @@ namespace UnityEngine
                 gameObject.transform.SetParentLocal(null);
                 gameObject.SetActive(false);
                 MarkDestroyed(gameObject);
-            }
-            else if (obj is Behaviour behaviour)
-            {
-                behaviour.enabled = false;
-                behaviour.destroyed = true;
-                behaviour.gameObject.components.Remove(behaviour);
-                behaviours.Remove(behaviour);
             }
         }
 

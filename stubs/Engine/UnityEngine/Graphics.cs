@@ -12,9 +12,9 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         /// <summary>
-        /// Set by the host to the scene's main camera.
+        /// The first active camera tagged MainCamera.
         /// </summary>
-        public static Camera main { get; set; }
+        public static Camera main => EngineLoop.objects.Where(o => o.tag == "MainCamera" && o.activeInHierarchy).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null);
 
         public float orthographicSize;
 
@@ -67,12 +67,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
         {
-            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture.name };
+            return new Sprite { texture = texture };
         }
     }
 

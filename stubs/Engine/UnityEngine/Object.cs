@@ -68,7 +68,6 @@ namespace UnityEngine
                     RemapFields(component, map);
                 }
             }
-            copy.transform.localPosition = source.transform.localPosition;
             copy.transform.SetParentLocal(parent);
             copy.UpdateActivation();
             return (T)map[original];
@@ -205,8 +204,6 @@ namespace UnityEngine
             EngineLoop.objects.Add(this);
         }
 
-        public GameObject gameObject => this;
-
         public bool activeSelf => activeSelfValue;
 
         public bool activeInHierarchy => !destroyed && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -293,8 +290,6 @@ namespace UnityEngine
         }
 
         public Transform transform => gameObject.transform;
-
-        public string tag => gameObject.tag;
 
         public T GetComponent<T>()
         {
