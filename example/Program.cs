@@ -231,7 +231,7 @@ public static class Program
             text.AppendLine($"Attacks: won {m.AttackSlot.Defended.text}, missed {m.AttackSlot.Miss.text}");
         }
         AudioSource music = new[] { scene.Audio.BGM_Menu, scene.Audio.BGM_Play, scene.Audio.BGM_Create, scene.Audio.BGM_Place }.FirstOrDefault(a => a.isPlaying);
-        text.AppendLine($"Mode: {GameManager.BoardMode} {GameManager.GameMode}  State: {GameManager.GameState}  Online: {GameManager.Online}  Board: {m.selectedBoardName ?? "none"}  Time scale: {Time.timeScale:0.##}  Music: {(music ? music.name : "none")}  Ground: {ObjectPool.Instance.BoardGround.GetComponent<Renderer>().sharedMaterials[0]?.name}");
+        text.AppendLine($"Mode: {GameManager.BoardMode} {GameManager.GameMode}  State: {GameManager.GameState}  Online: {GameManager.Online}  Board: {m.selectedBoardName ?? "none"}  Time scale: {Time.timeScale:0.##}  Music: {(music ? music.name : "none")}  Ground: {ObjectPool.Instance.BoardGround.GetComponent<Renderer>().sharedMaterials[0]?.name}  View: {(ObjectPool.Instance.vcam.Priority > ObjectPool.Instance.vcam2.Priority ? "top" : "side")}");
         if (GameManager.Board && ObjectPool.Instance.BoardGround.activeSelf)
         {
             text.Append(Grid());

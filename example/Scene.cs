@@ -169,8 +169,10 @@ public class Scene
         main.AddComponent<Camera>();
         Pool.PreviewCamera = new GameObject("PreviewCamera").AddComponent<Camera>();
         Pool.vcam = new GameObject("VirtualCamera").AddComponent<CinemachineVirtualCamera>();
+        Pool.vcam.Priority = 20;
         GameObject orbit = new GameObject("VirtualCameraOrbit");
         Pool.vcam2 = orbit.AddComponent<CinemachineVirtualCamera>();
+        Pool.vcam2.Priority = 10;
         orbit.AddComponent<CinemachineOrbitalTransposer>();
         Pool.Disabled = new Material("Disabled");
         Pool.Enabled = new Material("Enabled");
