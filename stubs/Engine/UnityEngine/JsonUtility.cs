@@ -54,7 +54,7 @@ namespace UnityEngine
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 return objectType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(f => (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute))) || f.IsDefined(typeof(SerializeField)))
+                    .Where(Object.IsSerialized)
                     .Where(f => !(f.FieldType.IsArray && f.FieldType.GetArrayRank() > 1))
                     .Where(f => !typeof(IDictionary).IsAssignableFrom(f.FieldType) || typeof(ISerializationCallbackReceiver).IsAssignableFrom(f.FieldType))
                     .Cast<MemberInfo>()

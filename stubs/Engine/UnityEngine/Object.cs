@@ -150,7 +150,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The fields Unity copies: public ones not marked NonSerialized, and SerializeField ones.
+        /// The fields Unity copies, from the component's own type down to Component.
         /// </summary>
         internal static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
@@ -158,12 +158,21 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((field.IsPublic && !field.IsDefined(typeof(NonSerializedAttribute))) || field.IsDefined(typeof(SerializeField)))
+                    if (IsSerialized(field))
                     {
                         yield return field;
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Unity's rule for a field it saves and copies: public and not NonSerialized, or
+        /// SerializeField.
+        /// </summary>
+        internal static bool IsSerialized(FieldInfo field)
+        {
+            return (field.IsPublic && !field.IsDefined(typeof(NonSerializedAttribute))) || field.IsDefined(typeof(SerializeField));
         }
 
         /// <summary>
