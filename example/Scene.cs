@@ -21,13 +21,15 @@ public class Scene
     private GameObject prefabs;
 
     /// <summary>
-    /// Empties the world first; GameManager.API_URL comes from PUZZLE_API_URL, else this machine.
+    /// Empties the world first; GameManager.API_URL comes from PUZZLE_API_URL, else this machine, and
+    /// the login password from PUZZLE_API_PASSWORD, else the built-in one.
     /// </summary>
     public static Scene Build()
     {
         EngineLoop.Reset();
         string apiUrl = Environment.GetEnvironmentVariable("PUZZLE_API_URL");
         GameManager.API_URL = string.IsNullOrEmpty(apiUrl) ? "http://127.0.0.1:5080" : apiUrl;
+        GameManager.API_Password = Environment.GetEnvironmentVariable("PUZZLE_API_PASSWORD") ?? "PLACEHOLDER_PASSWORD";
         var scene = new Scene();
         scene.Make();
         return scene;

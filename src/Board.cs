@@ -342,7 +342,7 @@ public class Board : MonoBehaviour
 
         if (request.isNetworkError || request.isHttpError) {
         }
-        
+        request.Dispose();
     }
 
     /// <summary>
@@ -595,7 +595,7 @@ public class Board : MonoBehaviour
                             HopCount++;
                         }
                     }     
-                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Hop", new Vector3(x, 0, y), BlockRotation(4, block));
+                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Hop", new Vector3(x, 0, y), BlockRotation(16, block));
                     tempBlockTile.GetComponent<Traveller>().SetDirection(BlockDirection(16, block));
                     break;
                 case Item.FoxNorth: 
@@ -612,7 +612,7 @@ public class Board : MonoBehaviour
                         GameMenu.Instance.NotifyFoxPlaced(false);
                     }
                     
-                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Fox", new Vector3(x, 0, y), BlockRotation(4, block));
+                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Fox", new Vector3(x, 0, y), BlockRotation(20, block));
                     tempBlockTile.GetComponent<Traveller>().SetDirection(BlockDirection(20, block));
                     break;
                 case Item.HoleNorth: 

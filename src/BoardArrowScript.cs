@@ -54,7 +54,7 @@ public class BoardArrowScript : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (GameManager.GameMode == Core.GameMode.Puzzle && GameManager.GameState == Core.GameState.Starting)
+        if (GameManager.GameMode == Core.GameMode.Puzzle && (GameManager.GameState == Core.GameState.Starting || GameManager.GameState == Core.GameState.Concluded))
         {
             return;
         }

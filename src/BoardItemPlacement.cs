@@ -96,8 +96,10 @@ public class BoardItemPlacement : MonoBehaviour, IPointerDownHandler, IPointerUp
                 }
                 else
                 {
-                    // Blocks OnDrag from turning an item that was not placed.
+                    // Blocks OnDrag from turning an item that was not placed; the tile is left
+                    // empty, as its old item is already gone.
                     placing = false;
+                    GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = -1;
                 }
             }
         }
@@ -172,11 +174,13 @@ public class BoardItemPlacement : MonoBehaviour, IPointerDownHandler, IPointerUp
                 dir.Normalize();
                 float dotup = Vector3.Dot(dir, Vector3.forward);
 
-                // Back near the press point the tile returns to the base value, but Direction and
-                // the model's rotation stay as they were.
+                // Back near the press point the tile returns to the base value, and Direction and
+                // the model's rotation return to north with it.
                 if (Vector3.Distance(v3Pos, v3Pos2) < this.threshold)
                 {
                     GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = (int)item;
+                    Direction = Direction.North;
+                    PlacedItem.transform.GetChild(0).transform.eulerAngles = Board.BlockRotation(item, item);
                     return;
                 }
                 else

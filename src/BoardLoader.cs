@@ -56,6 +56,7 @@ public class ObjectPool : MonoBehaviour {
     else {
       boards = DownloadHandlerAssetBundle.GetContent(www);
     }
+    www.Dispose();
   }
 
   public int TravellerLimit = 200;
@@ -128,7 +129,7 @@ public class ObjectPool : MonoBehaviour {
   public Dictionary<string, Queue<GameObject>> poolDictionary;
   private IEnumerator GetAuthToken()
   {
-    string jsonString = "{\"identifier\":\"player\",\"password\":\"PLACEHOLDER_PASSWORD\"}";
+    string jsonString = "{\"identifier\":\"player\",\"password\":\"" + GameManager.API_Password + "\"}";
     UnityWebRequest request = new UnityWebRequest(GameManager.API_URL + "/auth/local", "POST");
     byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(jsonString);
     request.uploadHandler = new UploadHandlerRaw(bodyRaw);
@@ -146,6 +147,7 @@ public class ObjectPool : MonoBehaviour {
       var auth = JsonUtility.FromJson<JwtAuth>(request.downloadHandler.text);
       GameManager.AuthToken = auth.jwt;
     }
+    request.Dispose();
   }
   void Awake() {
     if (!RuntimeManager.IsInitialized()) {

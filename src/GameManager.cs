@@ -11,6 +11,7 @@ public static class GameManager
     public static Core.PlayerProfile Profile;
     public static string AuthToken = string.Empty;
     public static string API_URL = "https://data.puzzle-service.example";
+    public static string API_Password = string.Empty;
     public static bool Online;
 
     private static bool Sped;
@@ -38,7 +39,7 @@ public static class GameManager
     public static void TestArcade()
     {
         HouseKeeping();
-        BoardMode = Core.BoardMode.Create;
+        BoardMode = Core.BoardMode.Test;
         GameMode = Core.GameMode.Arcade;
         GameState = Core.GameState.Pause;
     }

@@ -199,7 +199,7 @@ public class GameMenu : MonoBehaviour
 
         UIInAppPurchasesHide();
         UIUpgradesHide();
-        UIUpgradesHide();
+        UIManual.SetActive(false);
         UISettings.SetActive(false);
 
         VictoryScreen.SetActive(false);
@@ -564,6 +564,7 @@ public class GameMenu : MonoBehaviour
             string jsonString = www.downloadHandler.text;
             StartCoroutine(OnlineLoadBoard(jsonString));
         }
+        www.Dispose();
     }
 
     private IEnumerator OnlineLoadBoard(string jsonString)
@@ -634,6 +635,7 @@ public class GameMenu : MonoBehaviour
             tex.ReadPixels(new Rect(0, 0, SelectedBoardRenderTexture.width, SelectedBoardRenderTexture.height) , 0, 0);
             tex.Apply();
             File.WriteAllBytes(image, tex.EncodeToPNG());
+            Destroy(tex);
             RenderTexture.active = oldRt;
             
             LoadPreviewImagesIntoOnlineSlots();
@@ -685,6 +687,7 @@ public class GameMenu : MonoBehaviour
                 }
             }
         }
+        request.Dispose();
     }
 
     // Preview image must be loaded on PlayerPref load and save of custom boards, otherwise mapmaker scene will try to create an empty png image
@@ -788,10 +791,10 @@ public class GameMenu : MonoBehaviour
                 for (int i = 0; i < defaultBoardsNames.Length; i++)
                 {
                     boardID = defaultBoardsNames[i].Split('_')[1];
-                    // A new page starts every 16 boards or whenever the group id changes.
+                    // A new page starts every 16 boards of a group or when the group id changes.
                     // Numbering restarts at 1 only on a group change, so a group of 20 shows 1-16
                     // on one page and 17-20 on the next.
-                    if (i % 16 == 0 || !boardIDLast.Equals(boardID)) // PAGE CHANGE
+                    if (count % 16 == 0 || !boardIDLast.Equals(boardID)) // PAGE CHANGE
                     {
                         if (!boardIDLast.Equals(boardID))
                         {

@@ -13,10 +13,11 @@ public class CreateTests : GameTest
         Assert.Equal(BoardMode.Create, GameManager.BoardMode);
         Do("click BrushHop");
         Drag(1, 1, 3, 1);
+        Do("press 3 1", "move 5 1", "move 3 1", "move 5 1", "release");
         Do("click BrushGoal", "press 3 3", "release", "click BrushSpawner", "press 5 5", "release", "click BrushFox");
         Drag(7, 7, 7, 5);
-        Assert.Equal(new[] { (int)Item.HopEast, (int)Item.GoalNorth, (int)Item.SpawnerNorth, (int)Item.FoxSouth },
-            new[] { GameManager.Board.Structure[1, 1], GameManager.Board.Structure[3, 3], GameManager.Board.Structure[5, 5], GameManager.Board.Structure[7, 7] });
+        Assert.Equal(new[] { (int)Item.HopEast, (int)Item.HopEast, (int)Item.GoalNorth, (int)Item.SpawnerNorth, (int)Item.FoxSouth },
+            new[] { GameManager.Board.Structure[1, 1], GameManager.Board.Structure[3, 1], GameManager.Board.Structure[3, 3], GameManager.Board.Structure[5, 5], GameManager.Board.Structure[7, 7] });
         Do("press 7 5", "release");
         Assert.Equal(-1, GameManager.Board.Structure[7, 5]);
         Assert.True(Menu.UIUpgrades.activeSelf);
@@ -27,6 +28,8 @@ public class CreateTests : GameTest
         Do("click BrushRubber", "press 1 3", "release");
         Assert.Equal(-1, GameManager.Board.Structure[1, 3]);
         Assert.Equal("2/3", Menu.TextSpikeUsed.text);
+        Do("click BrushFox", "press 1 5", "release");
+        Assert.Equal(-1, GameManager.Board.Structure[1, 5]);
     }
 
     [Fact]

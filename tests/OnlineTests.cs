@@ -87,6 +87,7 @@ public class OnlineTests : GameTest
         Do("click ReturnToMenuPuzzleSelectOnline");
         Assert.Equal(("6", "1"), (Menu.PuzzleOnlineSlots[0].Defended.text, Menu.PuzzleOnlineSlots[0].Miss.text));
         Assert.Equal(hops + 3, GameManager.Profile.Hops);
+        Assert.Equal(new[] { true, false }, new[] { "achievement_successful_defends", "achievement_10_successful_defends" }.Select(GameServices.UnlockedAchievements.Contains));
         Do("click ReturnToMenuPuzzleSelectOnline");
         Assert.Equal(hops + 3, GameManager.Profile.Hops);
     }

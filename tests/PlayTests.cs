@@ -87,6 +87,8 @@ public class PlayTests : GameTest
         Assert.Equal(1, PlayerPrefs.GetInt("Puzzle_Easy_01", 0));
         Assert.Equal(24, GameManager.Profile.Hops);
         Assert.Equal(1, EasyMobile.StoreReview.RatingRequests);
+        Drag(1, 3, 1, 5);
+        Assert.Equal((int)Item.ArrowEast, GameManager.Board.Structure[1, 3]);
 
         Do("click MenuPuzzlePlayLoadNext");
         Assert.Equal("Puzzle_Easy_02", Menu.selectedBoardName);

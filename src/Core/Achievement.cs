@@ -91,7 +91,7 @@ namespace Core {
         /// </summary>
         public static void Unlock_Defend_Achievements(int count) {
             if (count >= 1) {
-                EasyMobile.GameServices.UnlockAchievement("achievement_10_successful_defends");
+                EasyMobile.GameServices.UnlockAchievement("achievement_successful_defends");
             } 
             if (count >= 10) {
                 EasyMobile.GameServices.UnlockAchievement("achievement_10_successful_defends");

@@ -80,6 +80,15 @@ namespace UnityEngine.Networking
         {
             return SendWebRequest();
         }
+
+        /// <summary>
+        /// Lets go of the handlers, as Unity does by default; there is no native memory here.
+        /// </summary>
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
+        }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
