@@ -155,13 +155,13 @@ public class BoardArrowScript : MonoBehaviour, IPointerDownHandler, IPointerUpHa
                 }
 
                 GameMenu.Instance.UpdatePuzzlePlayArrowText();
-                GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = (int)struc;
+                GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = struc;
             }
         }
         else
         {
             // Outside puzzle play arrows are unlimited and written straight in.
-            GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = (int)struc;
+            GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = struc;
             if (brush != struc)
             {
                 AudioManager.Instance.PlaySFX(SFX.Whoosh);

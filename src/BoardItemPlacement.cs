@@ -178,7 +178,7 @@ public class BoardItemPlacement : MonoBehaviour, IPointerDownHandler, IPointerUp
                 // the model's rotation return to north with it.
                 if (Vector3.Distance(v3Pos, v3Pos2) < this.threshold)
                 {
-                    GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = (int)item;
+                    GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = item;
                     Direction = Direction.North;
                     PlacedItem.transform.GetChild(0).transform.eulerAngles = Board.BlockRotation(item, item);
                     return;
@@ -194,7 +194,7 @@ public class BoardItemPlacement : MonoBehaviour, IPointerDownHandler, IPointerUp
                             AudioManager.Instance.PlaySFX(SFX.Whoosh);
                             isRotate = true;
                             Direction = Direction.North;
-                            GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = (int)item;
+                            GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = item;
                             PlacedItem.transform.GetChild(0).transform.eulerAngles = Board.BlockRotation(item, item);
                         }
                     }
@@ -205,7 +205,7 @@ public class BoardItemPlacement : MonoBehaviour, IPointerDownHandler, IPointerUp
                             AudioManager.Instance.PlaySFX(SFX.Whoosh);
                             isRotate = true;
                             Direction = Direction.South;
-                            GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = (int)item + 2;
+                            GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = item + 2;
                             PlacedItem.transform.GetChild(0).transform.eulerAngles = Board.BlockRotation(item, item + 2);
                         }
                     }
@@ -221,7 +221,7 @@ public class BoardItemPlacement : MonoBehaviour, IPointerDownHandler, IPointerUp
                                     isRotate = true;
                                     Direction = Direction.East;
 
-                                    GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = (int)item + 1;
+                                    GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = item + 1;
                                     PlacedItem.transform.GetChild(0).transform.eulerAngles = Board.BlockRotation(item, item + 1);
                                 }
                             }
@@ -234,7 +234,7 @@ public class BoardItemPlacement : MonoBehaviour, IPointerDownHandler, IPointerUp
                                 Direction = Direction.West;
 
                                 PlacedItem.transform.GetChild(0).transform.eulerAngles = Board.BlockRotation(item, item + 3);
-                                GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = (int)item + 3;
+                                GameManager.Board.Structure[(int)transform.position.x, (int)transform.position.z] = item + 3;
                             }
                         }
                     }

@@ -128,21 +128,21 @@ namespace Core
       // Clamped to the maximum before saving and before reporting achievements, so repeated
       // upgrades at the cap are harmless.
       if (UnlockedFox > MaxUnlockedFox) UnlockedFox = MaxUnlockedFox;
-      Achievement.Unlock_FoxUpgradeAchievements((int)UnlockedFox);
+      Achievement.Unlock_FoxUpgradeAchievements(UnlockedFox);
       PlayerPrefs.SetInt("UnlockedFox", UnlockedFox);
     }
 
     public void UpgradeOnlineSlots() {
       UnlockedOnlineSlots += 1;
       if (UnlockedOnlineSlots > MaxUnlockedOnlineSlots) UnlockedOnlineSlots = MaxUnlockedOnlineSlots;
-      Achievement.Unlock_OnlineSlotsUpgradeAchievements((int)UnlockedOnlineSlots);
+      Achievement.Unlock_OnlineSlotsUpgradeAchievements(UnlockedOnlineSlots);
       PlayerPrefs.SetInt("UnlockedOnlineSlots", UnlockedOnlineSlots);
     }
 
     public void UpgradeSize() {
       UnlockedSize += 1;
       if (UnlockedSize > MaxUnlockedSize) UnlockedSize = MaxUnlockedSize;
-      Achievement.Unlock_SizeUpgradeAchievements((int)UnlockedSize);
+      Achievement.Unlock_SizeUpgradeAchievements(UnlockedSize);
       PlayerPrefs.SetInt("UnlockedSize", UnlockedSize);
     }
     public void UpgradeSpikes() {
@@ -150,7 +150,7 @@ namespace Core
       // 32.
       UnlockedSpikes += 1;
       if (UnlockedSpikes > MaxUnlockedSpikes) UnlockedSpikes = MaxUnlockedSpikes;
-      Achievement.Unlock_SpikesUpgradeAchievements((int)UnlockedSpikes);
+      Achievement.Unlock_SpikesUpgradeAchievements(UnlockedSpikes);
       PlayerPrefs.SetInt("UnlockedSpikes", UnlockedSpikes);
     }
 
@@ -170,7 +170,7 @@ namespace Core
       // a loss in RemoveHops.
       GameMenu.Instance.PurchaseNotify.color = new Color(0.5416938f, 1f, 0f, 0f);
       GameMenu.Instance.NotifyHops(hops, false);
-      Achievement.Unlock_Hop_Achievements((int)Hops);
+      Achievement.Unlock_Hop_Achievements(Hops);
     }
     public void RemoveHopsOne() {
       RemoveHops(1);
@@ -184,7 +184,7 @@ namespace Core
       UIHopsUpdate();
       GameMenu.Instance.PurchaseNotify.color = new Color(1f, 0f, 0.6f, 0f);
       GameMenu.Instance.NotifyHops(hops, true);
-      Achievement.Unlock_Hop_Achievements((int)Hops);
+      Achievement.Unlock_Hop_Achievements(Hops);
     }
     /// <summary>
     /// Defaults apply on first run: 25 hops, audio on, every tutorial shown, upgrades at their
@@ -218,7 +218,7 @@ namespace Core
       AttackWins += 1;
       // Reported before the value is saved; AddHopsOne below saves Hops separately.
       GameServices.ReportScore(AttackWins, "leaderboard_games_won", null);
-      Achievement.Unlock_Attack_Achievements((int)GameManager.Profile.AttackWins);
+      Achievement.Unlock_Attack_Achievements(GameManager.Profile.AttackWins);
       AddHopsOne();
       PlayerPrefs.SetInt("AttackWins", AttackWins);
     }
