@@ -235,16 +235,16 @@ public class Board : MonoBehaviour
                     if(x % 2 == 0 )
                     {
                         if(Structure[x, y] == -2) {
-                            GameObject wall = ObjectPool.Instance.SpawnFromPool("Wall", new Vector3(x, 0, y), Vector3.zero);
+                            ObjectPool.Instance.SpawnFromPool("Wall", new Vector3(x, 0, y), Vector3.zero);
                         } else {
-                            GameObject thin = ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), Vector3.zero);
+                            ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), Vector3.zero);
                         }
                     } else
                     {
                         if(Structure[x, y] == -2) {
-                            GameObject wall = ObjectPool.Instance.SpawnFromPool("Wall", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
+                            ObjectPool.Instance.SpawnFromPool("Wall", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
                          } else {
-                             GameObject thin = ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
+                             ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
                     }
                 }
                 } else if(x % 2 != 0 && y % 2 != 0) {
@@ -266,16 +266,16 @@ public class Board : MonoBehaviour
                     if(x % 2 == 0 )
                     {
                         if(Structure[x, y] == -2) {
-                            GameObject wall = ObjectPool.Instance.SpawnFromPool("Wall", new Vector3(x, 0, y), Vector3.zero);
+                            ObjectPool.Instance.SpawnFromPool("Wall", new Vector3(x, 0, y), Vector3.zero);
                         } else {
-                            GameObject thin = ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), Vector3.zero);
+                            ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), Vector3.zero);
                         }
                     } else
                     {
                         if(Structure[x, y] == -2) {
-                            GameObject wall = ObjectPool.Instance.SpawnFromPool("Wall", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
+                            ObjectPool.Instance.SpawnFromPool("Wall", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
                          } else {
-                             GameObject thin = ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
+                             ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
                     }
                 }
                 } else if(x % 2 != 0 && y % 2 != 0) {
@@ -300,16 +300,16 @@ public class Board : MonoBehaviour
                     if(x % 2 == 0 )
                     {
                         if(Structure[x, y] == -2) {
-                            GameObject wall = ObjectPool.Instance.SpawnFromPool("WallPreview", new Vector3(x, 0, y), Vector3.zero);
+                            ObjectPool.Instance.SpawnFromPool("WallPreview", new Vector3(x, 0, y), Vector3.zero);
                         } else {
-                            GameObject thin = ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), Vector3.zero);
+                            ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), Vector3.zero);
                         }
                     } else
                     {
                         if(Structure[x, y] == -2) {
-                            GameObject wall = ObjectPool.Instance.SpawnFromPool("WallPreview", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
+                            ObjectPool.Instance.SpawnFromPool("WallPreview", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
                          } else {
-                             GameObject thin = ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
+                             ObjectPool.Instance.SpawnFromPool("Thin", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
                     }
                 }
                 } else if(x % 2 != 0 && y % 2 != 0) {
@@ -507,7 +507,7 @@ public class Board : MonoBehaviour
             for (int y = 0; y < Structure.GetLength(1); y++)
             {   
                 if(x % 2 != 0 && y % 2 != 0) {
-                    GameObject tile = ObjectPool.Instance.SpawnFromPool("Tile", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
+                    ObjectPool.Instance.SpawnFromPool("Tile", new Vector3(x, 0, y), new Vector3(0, 90f, 0));
                 }
             }
         }

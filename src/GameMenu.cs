@@ -408,8 +408,7 @@ public class GameMenu : MonoBehaviour
     {
         if (_playAd)
         {
-            bool isAdReady = Advertising.IsInterstitialAdReady();
-            if (isAdReady)
+            if (Advertising.IsInterstitialAdReady())
             {
                 _playAd = false;
                 Invoke("CooldownAd", 300);
@@ -561,8 +560,7 @@ public class GameMenu : MonoBehaviour
         }
         else
         {
-            string jsonString = www.downloadHandler.text;
-            StartCoroutine(OnlineLoadBoard(jsonString));
+            StartCoroutine(OnlineLoadBoard(www.downloadHandler.text));
         }
         www.Dispose();
     }
@@ -725,8 +723,7 @@ public class GameMenu : MonoBehaviour
             }
         }
         
-        string stats = BoardSave.GetDefendSlotStatsJsonString();
-        StartCoroutine(RequestDefendSlotStats(stats));
+        StartCoroutine(RequestDefendSlotStats(BoardSave.GetDefendSlotStatsJsonString()));
     }
 
 

@@ -34,8 +34,7 @@ namespace Core
         {
             string path = Application.persistentDataPath + "/";
             // Matches only files written by SaveBoard for this mode, e.g. "Arcade_Custom_*.bytes".
-            string[] tempFilesInFolder = Directory.GetFiles(path, Enum.GetName(typeof(GameMode), gameMode) + "_Custom_*.bytes");
-            return tempFilesInFolder;
+            return Directory.GetFiles(path, Enum.GetName(typeof(GameMode), gameMode) + "_Custom_*.bytes");
         }
 
         /// <summary>
@@ -43,8 +42,7 @@ namespace Core
         /// </summary>
         public static string[] GetDefaultBoards(GameMode gameMode)
         {
-            string[] tempAssets = ObjectPool.Instance.boards.GetAllAssetNames();
-            return tempAssets;
+            return ObjectPool.Instance.boards.GetAllAssetNames();
         }
 
         public static string GetDefendSlotStatsJsonString()
@@ -58,8 +56,7 @@ namespace Core
                 guids[i] = GameManager.Profile.OnlineBoardNames[i];
             }
             data.Add("guids", guids);
-            string json = Json.Serialize(data);
-            return json;
+            return Json.Serialize(data);
         }
 
         /// <summary>
@@ -188,14 +185,12 @@ namespace Core
         public static BoardSave LoadBoardFromAsset(GameMode gameMode, string boardName)
         {
             TextAsset bytes = ObjectPool.Instance.boards.LoadAsset<TextAsset>(boardName + ".bytes");
-            BoardSave tempSave = JsonUtility.FromJson<BoardSave>(bytes.text);
-            return tempSave;
+            return JsonUtility.FromJson<BoardSave>(bytes.text);
         }
 
         public static BoardSave LoadBoardFromJSON(string jsonString)
         {
-            BoardSave tempSave = JsonUtility.FromJson<BoardSave>(jsonString);
-            return tempSave;
+            return JsonUtility.FromJson<BoardSave>(jsonString);
         }
 
         /// <summary>
