@@ -595,8 +595,8 @@ public class Board : MonoBehaviour
                             HopCount++;
                         }
                     }     
-                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Hop", new Vector3(x, 0, y), BlockRotation(16, block));
-                    tempBlockTile.GetComponent<Traveller>().SetDirection(BlockDirection(16, block));
+                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Hop", new Vector3(x, 0, y), BlockRotation((int)Item.HopNorth, block));
+                    tempBlockTile.GetComponent<Traveller>().SetDirection(BlockDirection((int)Item.HopNorth, block));
                     break;
                 case Item.FoxNorth: 
                 case Item.FoxEast:
@@ -612,15 +612,15 @@ public class Board : MonoBehaviour
                         GameMenu.Instance.NotifyFoxPlaced(false);
                     }
                     
-                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Fox", new Vector3(x, 0, y), BlockRotation(20, block));
-                    tempBlockTile.GetComponent<Traveller>().SetDirection(BlockDirection(20, block));
+                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Fox", new Vector3(x, 0, y), BlockRotation((int)Item.FoxNorth, block));
+                    tempBlockTile.GetComponent<Traveller>().SetDirection(BlockDirection((int)Item.FoxNorth, block));
                     break;
                 case Item.HoleNorth: 
                 case Item.HoleEast:
                 case Item.HoleSouth: 
                 case Item.HoleWest:
                             
-                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Spike", new Vector3(x, 0, y), BlockRotation(4, block));
+                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Spike", new Vector3(x, 0, y), BlockRotation((int)Item.HoleNorth, block));
                     if(GameManager.BoardMode == BoardMode.Create || GameManager.BoardMode == BoardMode.Edit) {
                         SpikePlacedCount++;
                         GameMenu.Instance.NotifySpikePlaced(init);
@@ -630,15 +630,15 @@ public class Board : MonoBehaviour
                 case Item.GoalEast:
                 case Item.GoalSouth: 
                 case Item.GoalWest:
-                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Goal", new Vector3(x, 0, y), BlockRotation(12, block));
+                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Goal", new Vector3(x, 0, y), BlockRotation((int)Item.GoalNorth, block));
                     Goals.Add(tempBlockTile.GetComponent<BoardGoal>());
                     break;
                 case Item.SpawnerNorth: 
                 case Item.SpawnerEast:
                 case Item.SpawnerSouth: 
                 case Item.SpawnerWest:
-                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Spawner", new Vector3(x, 0, y), BlockRotation(8, block));
-                    tempBlockTile.GetComponent<Spawner>().SetDirection(BlockDirection(8, block));
+                    tempBlockTile = ObjectPool.Instance.SpawnFromPool("Spawner", new Vector3(x, 0, y), BlockRotation((int)Item.SpawnerNorth, block));
+                    tempBlockTile.GetComponent<Spawner>().SetDirection(BlockDirection((int)Item.SpawnerNorth, block));
                     break;
                 // Covers -1 and any value not listed above: a plain floor, or a buildable one in
                 // the editors.

@@ -150,16 +150,16 @@ namespace Core
                 {
                     switch (GameManager.Board.Structure[i, j])
                     {
-                        case 0://Up
+                        case (int)Item.ArrowNorth:
                             tempBoardSave.Items[Item.ArrowNorth] += 1;
                             break;
-                        case 1://Right
+                        case (int)Item.ArrowEast:
                             tempBoardSave.Items[Item.ArrowEast] += 1;
                             break;
-                        case 2://Down
+                        case (int)Item.ArrowSouth:
                             tempBoardSave.Items[Item.ArrowSouth] += 1;
                             break;
-                        case 3://Left
+                        case (int)Item.ArrowWest:
                             tempBoardSave.Items[Item.ArrowWest] += 1;
                             break;
                     }
